@@ -1,6 +1,8 @@
 using System;
 using System.ComponentModel;
+using System.Diagnostics;
 using System.Drawing;
+using System.Globalization;
 using System.IO;
 using System.Text.RegularExpressions;
 using System.Windows.Forms;
@@ -64,6 +66,14 @@ namespace VideoConverter.Download
         private GButton btnEditTitle;
         private GButton btnOpenFolder;
         private GButton btnCancel;
+
+        private IContainer components = null;
+        private GripItem group;
+        private bool isCoverd;
+        private bool editingName;
+        private PlaylistView playlistView;
+        private long beginConvertTime;
+        private MediaConverter converter;
 
         private void InitializeComponent()
         {
@@ -645,7 +655,7 @@ namespace VideoConverter.Download
         {
             workPages.ActivePage = normalPage;
 
-            switch (((TaskItem)task).TaskState)
+            switch (((TaskItem)task).State)
             {
                 case TaskItemState.Running:
 
@@ -720,6 +730,121 @@ namespace VideoConverter.Download
                 lblSelectResolution.Text = string.Empty;
             }
         }
+
+        private void UpdateView()
+        {
+            UpdateMode();
+
+            lblTitle.Text = task.Title;
+            btnCancel.Text = Converting ? ML.GetText("BTN_Cancel", "Cancel") : ML.GetText("BTN_Convert", "Convert");
+        }
+
+        private void UpdateThumbnail()
+        {
+            string thumbnail = Path.ChangeExtension(task.FileName, ".jpg");
+
+            if (File.Exists(thumbnail))
+            {
+                imgThumb.SkinName = string.Empty;
+                imgThumb.Load(thumbnail);
+            }
+            else
+            {
+                imgThumb.ImageLocation = string.Empty;
+                imgThumb.SkinName = "ImgThumbnail(Video)";
+            }
+        }
+
+        private void UpdatePlaylist()
+        {
+            bool header = group != null && group.Items[0] == this;
+
+            btnPlaylist.Visible = playlistView.lblGroupName.Visible = playlistView.lblItemCount.Visible = header;
+            imgPlaylistIcon.Visible = group != null;
+            Visible = !isCoverd;
+
+            if (header)
+            {
+                playlistView.lblGroupName.Text = ML.GetText("INF_Playlist", "Playlist") + ": " + group.Name;
+                playlistView.lblItemCount.Text = $"({group.Items.Count})";
+                playlistView.lblItemCount.AlignLeft(playlistView.lblGroupName, 6, true);
+                btnPlaylist.BackgroundSkin = group.Collapsed ? "BtnPlaylist(Expand)" : "BtnPlaylist(Collapse)";
+            }
+        }
+
+        private void UpdateMediaInfo()
+        {
+            MediaInfo info = ((TaskItem)task).GetMediaInfo();
+
+            lblFormat.Text = info.OutputExtension;
+            lblResolution.Text = $"{info.Height}{Global.sMpeg4DimSuffix}";
+            lblResolution.Visible = imgResolution.Visible = info.Height > 0;
+            lblDuration.Text = UIHelper.FormatTime(info.Duration, false);
+
+            string[] units = { "B", "KB", "MB", "GB" };
+            double size = info.Size;
+            int unit = 0;
+            for (; size >= 1024 && unit < units.Length - 1; unit++)
+                size /= 1024;
+            lblSize.Text = string.Format(CultureInfo.InvariantCulture, "{0:0.#} {1}", size, units[unit]);
+        }
+
+        private void UpdateCompleted(bool reload)
+        {
+            if (reload)
+                task.UpdateMediaInfo();
+
+            lblTaskState.Text = ML.GetText("INF_TaskComplete", "Task Complete!");
+            lblTaskState.Visible = true;
+            UpdateMediaInfo();
+        }
+
+        private void UpdateSubtitles()
+        {
+            lblSubtitle.Visible = File.Exists(((TaskItem)task).GetMediaInfo().SubtitlesPath);
+        }
+
+        private void ResetSiteIcon()
+        {
+            imgSite.Image = null;
+            imgSite.SkinName = "ImgDefaultSiteIcon";
+        }
+
+        private void ProcessTask(OperationType type)
+        {
+            switch (type)
+            {
+                case OperationType.Play:
+                    if (CheckSourceFile())
+                        OpenWithSystem(task.FileName);
+                    break;
+                case OperationType.Delete:
+                    Group = null;
+                    taskItem.TaskItemChanged -= TaskItem_TaskItemChanged;
+                    Owner?.GControls.Remove(this);
+                    break;
+                case OperationType.Edit:
+                    EditTitle();
+                    break;
+                case OperationType.Build:
+                    taskItem.State = TaskItemState.Running;
+                    converter = new MediaConverter((MediaTaskItem)taskItem);
+                    converter.Notify += Converter_Notify;
+                    converter.Start();
+                    break;
+                case OperationType.Cancel:
+                    converter?.Cancel();
+                    break;
+            }
+        }
+
+        private static void OpenWithSystem(string path)
+        {
+            if (Environment.OSVersion.Platform == PlatformID.Win32NT)
+                Process.Start(path);
+            else
+                Process.Start(new ProcessStartInfo("xdg-open", $"\"{path}\"") { UseShellExecute = false });
+        }
         #endregion
 
         #region Properties
@@ -759,6 +884,8 @@ namespace VideoConverter.Download
         bool IUpdatable.Coverd { set { isCoverd = value; } get { return isCoverd; }  }
 
         public bool Working => workPages.ActivePage == processPage;
+
+        private bool Converting => converter != null && (taskItem.State == TaskItemState.Running || taskItem.State == TaskItemState.Running2 || taskItem.State == TaskItemState.Converting);
 
         BaseItem IUpdatable.BaseItem { get { return task; } }
 
@@ -846,11 +973,42 @@ namespace VideoConverter.Download
                 }
             }
         }
+
+        private void DownloadedItem_DoubleClick(object sender, EventArgs e)
+        {
+            if (group != null)
+                group.Collapsed = !group.Collapsed;
+        }
+
+        private void btnCancel_Click(object sender, EventArgs e)
+        {
+            ProcessTask(Converting ? OperationType.Cancel : OperationType.Build);
+        }
         #endregion
 
         #region Edit Title Methods
 
         public bool Editing { get { return editingName; } set { SetEditing(value); } }
+
+        private void SetEditing(bool value)
+        {
+            editingName = value;
+
+            if (value)
+            {
+                editBox.Text = lblTitle.Text;
+                editBox.Location = lblTitle.Location;
+            }
+
+            lblTitle.Visible = btnEditTitle.Visible = btnOpenFolder.Visible = !value;
+
+            editBox.LostFocus -= editBox_LostFocus;
+            editBox.Visible = value;
+            editBox.LostFocus += editBox_LostFocus;
+
+            if (value)
+                editBox.Focus();
+        }
 
         private void editBox_Enter(object sender, EventArgs e)
         {
@@ -1073,6 +1231,11 @@ namespace VideoConverter.Download
                 return;
 
             Editing = true;
+        }
+
+        public void OpenFolder()
+        {
+            OpenWithSystem(Path.GetDirectoryName(task.FileName));
         }
 
         public void OpenFileInfo()

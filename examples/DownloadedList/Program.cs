@@ -1,0 +1,76 @@
+using System;
+using System.Drawing;
+using System.IO;
+using System.Windows.Forms;
+
+using TaskManager;
+
+using VideoConverter.BaseUI;
+using VideoConverter.Download;
+
+using WUL.Ctrls;
+using WUL.Localization;
+
+namespace DownloadedList
+{
+    internal static class Program
+    {
+        [STAThread]
+        private static void Main(string[] args)
+        {
+            Application.EnableVisualStyles();
+
+            GCustomList list = new GCustomList { Dock = DockStyle.Fill };
+            Form form = new Form { Text = "DownloadedList", ClientSize = new Size(920, 480) };
+            form.Controls.Add(list);
+
+            ContextMenuStrip menu = new ContextMenuStrip();
+            menu.Items.Add(ML.GetText("MNU_MediaInfo", "Media info…"), null, (sender, e) => ItemOf(menu).OpenFileInfo());
+            menu.Items.Add(ML.GetText("MNU_Subtitles", "Subtitles…"), null, (sender, e) =>
+            {
+                using (OpenFileDialog dialog = new OpenFileDialog())
+                {
+                    if (dialog.ShowDialog(form) == DialogResult.OK)
+                        ItemOf(menu).SetSubtitlePath(dialog.FileName);
+                }
+            });
+
+            GripItem playlist = null;
+            for (int i = 0; i < args.Length; i++)
+            {
+                if (args[i] == "--playlist" && i + 1 < args.Length)
+                {
+                    playlist = new GripItem(args[++i]);
+                    continue;
+                }
+
+                DownloadTask task = new DownloadTask(Path.GetFullPath(args[i]));
+                task.SrcTarget.Format = OutputFormat.AVI;
+
+                DownloadedItem item = new DownloadedItem { Task = task };
+                SetMenu(item, menu);
+                list.GControls.Add(item);
+                item.Group = playlist;
+                ((IUpdatable)item).UpdateAll();
+                item.Update();
+            }
+
+            Application.Run(form);
+        }
+
+        private static void SetMenu(Control control, ContextMenuStrip menu)
+        {
+            control.ContextMenuStrip = menu;
+            foreach (Control child in control.Controls)
+                SetMenu(child, menu);
+        }
+
+        private static DownloadedItem ItemOf(ContextMenuStrip menu)
+        {
+            Control control = menu.SourceControl;
+            while (!(control is DownloadedItem))
+                control = control.Parent;
+            return (DownloadedItem)control;
+        }
+    }
+}
