@@ -1,4 +1,5 @@
 // Stand-in for the WUL control library: the plain controls, skin names kept as properties.
+using System.Drawing;
 using System.Windows.Forms;
 
 namespace WUL.Ctrls
@@ -27,6 +28,17 @@ namespace WUL.Ctrls
                     toolTip = new ToolTip();
                 toolTip.SetToolTip(this, value);
             }
+        }
+
+        protected override void OnPaint(PaintEventArgs pevent)
+        {
+            if (UseSysBackground)
+            {
+                base.OnPaint(pevent);
+                return;
+            }
+            pevent.Graphics.Clear(Color.DimGray);
+            TextRenderer.DrawText(pevent.Graphics, Text, Font, ClientRectangle, ForeColor, TextFormatFlags.HorizontalCenter | TextFormatFlags.VerticalCenter);
         }
     }
 

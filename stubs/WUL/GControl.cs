@@ -54,10 +54,24 @@ namespace WUL.Ctrls
         }
 
         // The mouse over a child is over this control too.
+        protected override void WndProc(ref Message m)
+        {
+            const int WM_MOUSELEAVE = 0x02A3;
+            if (m.Msg == WM_MOUSELEAVE && MouseIsOver())
+                return;
+            base.WndProc(ref m);
+        }
+
+        private bool MouseIsOver() => ClientRectangle.Contains(PointToClient(MousePosition));
+
         private void ForwardMouse(Control control)
         {
             control.MouseEnter += (sender, e) => OnMouseEnter(e);
-            control.MouseLeave += (sender, e) => OnMouseLeave(e);
+            control.MouseLeave += (sender, e) =>
+            {
+                if (!MouseIsOver())
+                    OnMouseLeave(e);
+            };
             control.ControlAdded += (sender, e) => ForwardMouse(e.Control);
             foreach (Control child in control.Controls)
                 ForwardMouse(child);

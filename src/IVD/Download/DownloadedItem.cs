@@ -733,6 +733,7 @@ namespace VideoConverter.Download
 
         private void UpdateView()
         {
+            btnEditTitle.Visible = !editingName;
             UpdateMode();
 
             lblTitle.Text = task.Title;
