@@ -25,13 +25,13 @@ namespace DownloadedList
             form.Controls.Add(list);
 
             ContextMenuStrip menu = new ContextMenuStrip();
-            menu.Items.Add(ML.GetText("MNU_MediaInfo", "Media info…"), null, (sender, e) => ItemOf(menu).OpenFileInfo());
+            menu.Items.Add(ML.GetText("MNU_MediaInfo", "Media info…"), null, (sender, e) => ((DownloadedItem)menu.SourceControl).OpenFileInfo());
             menu.Items.Add(ML.GetText("MNU_Subtitles", "Subtitles…"), null, (sender, e) =>
             {
                 using (OpenFileDialog dialog = new OpenFileDialog())
                 {
                     if (dialog.ShowDialog(form) == DialogResult.OK)
-                        ItemOf(menu).SetSubtitlePath(dialog.FileName);
+                        ((DownloadedItem)menu.SourceControl).SetSubtitlePath(dialog.FileName);
                 }
             });
 
@@ -47,8 +47,7 @@ namespace DownloadedList
                 DownloadTask task = new DownloadTask(Path.GetFullPath(args[i]));
                 task.SrcTarget.Format = OutputFormat.AVI;
 
-                DownloadedItem item = new DownloadedItem { Task = task };
-                SetMenu(item, menu);
+                DownloadedItem item = new DownloadedItem { Task = task, ContextMenuStrip = menu };
                 list.GControls.Add(item);
                 item.Group = playlist;
                 ((IUpdatable)item).UpdateAll();
@@ -56,21 +55,6 @@ namespace DownloadedList
             }
 
             Application.Run(form);
-        }
-
-        private static void SetMenu(Control control, ContextMenuStrip menu)
-        {
-            control.ContextMenuStrip = menu;
-            foreach (Control child in control.Controls)
-                SetMenu(child, menu);
-        }
-
-        private static DownloadedItem ItemOf(ContextMenuStrip menu)
-        {
-            Control control = menu.SourceControl;
-            while (!(control is DownloadedItem))
-                control = control.Parent;
-            return (DownloadedItem)control;
         }
     }
 }
