@@ -425,7 +425,7 @@ namespace VideoConverter.Download
             // 
             // lblSubtitle
             // 
-            this.lblSubtitle.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Right           )));
+            this.lblSubtitle.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Right)));
             this.lblSubtitle.BackgroundSkin = "ResolutionBG(Light)";
             this.lblSubtitle.Font = new System.Drawing.Font("Tahoma", 9F);
             this.lblSubtitle.ForeColor = System.Drawing.Color.White;
@@ -439,7 +439,7 @@ namespace VideoConverter.Download
             // 
             // lblSelectResolution
             // 
-            this.lblSelectResolution.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Right           )));
+            this.lblSelectResolution.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Right)));
             this.lblSelectResolution.BackgroundSkin = "ResolutionBG(Light)";
             this.lblSelectResolution.Font = new System.Drawing.Font("Tahoma", 9F);
             this.lblSelectResolution.ForeColor = System.Drawing.Color.White;
@@ -555,9 +555,9 @@ namespace VideoConverter.Download
             playlistView = PlaylistView.FromControls(GControls);
         }
 
-        protected override void SetForeColor(IGControlContainer igcontrolContainer_0)
+        protected override void SetForeColor(IGControlContainer container)
         {
-            base.SetForeColor(igcontrolContainer_0);
+            base.SetForeColor(container);
 
             lblSelectResolution.ForeColor = lblSubtitle.ForeColor = playlistView.lblGroupName.ForeColor = playlistView.lblItemCount.ForeColor = Color.White;
         }
@@ -907,13 +907,13 @@ namespace VideoConverter.Download
 
 
         #region Override methods
-        protected override void OnMouseDown(MouseEventArgs mouseEventArgs_0)
+        protected override void OnMouseDown(MouseEventArgs e)
         {
-            base.OnMouseDown(mouseEventArgs_0);
+            base.OnMouseDown(e);
 
             BackgroundSkin = "ListItemBk(2)";
 
-            foreach (GControl c in base.Owner.GControls)
+            foreach (GControl c in Owner.GControls)
             {
                 if (c != this && c is DownloadedItem && (c as DownloadedItem).Editing)
                 {
@@ -922,9 +922,9 @@ namespace VideoConverter.Download
             }
         }
 
-        protected override void OnMouseEnter(EventArgs eventArgs_0)
+        protected override void OnMouseEnter(EventArgs e)
         {
-            base.OnMouseEnter(eventArgs_0);
+            base.OnMouseEnter(e);
 
             btnRemove.Visible = true;
 
@@ -933,9 +933,9 @@ namespace VideoConverter.Download
             BackgroundSkin = "ListItemBk(1)";
         }
 
-        protected override void OnMouseLeave(EventArgs eventArgs_0)
+        protected override void OnMouseLeave(EventArgs e)
         {
-            base.OnMouseLeave(eventArgs_0);
+            base.OnMouseLeave(e);
 
             btnRemove.Visible = false;
 
@@ -944,9 +944,9 @@ namespace VideoConverter.Download
             BackgroundSkin = Selected ? "ListItemBk(2)" : "ListItemBk";
         }
 
-        protected override void OnSelectedChanged(GCustomListSelectItemEventArgs gcustomListSelectItemEventArgs_0)
+        protected override void OnSelectedChanged(GCustomListSelectItemEventArgs e)
         {
-            base.OnSelectedChanged(gcustomListSelectItemEventArgs_0);
+            base.OnSelectedChanged(e);
 
             BackgroundSkin = Selected ? "ListItemBk(2)" : "ListItemBk";
 
@@ -1155,8 +1155,8 @@ namespace VideoConverter.Download
 
         private void DownloadedItem_Resize(object sender, EventArgs e)
         {
-            lblTitle.MaximumSize = new Size(base.Width - UIHelper.InitSize(560), lblTitle.MaximumSize.Height);
-            lblGroupName.MaximumSize = new System.Drawing.Size(base.Width - UIHelper.InitSize(300), lblGroupName.MaximumSize.Height);
+            lblTitle.MaximumSize = new Size(Width - UIHelper.InitSize(560), lblTitle.MaximumSize.Height);
+            lblGroupName.MaximumSize = new Size(Width - UIHelper.InitSize(300), lblGroupName.MaximumSize.Height);
 
         }
 
