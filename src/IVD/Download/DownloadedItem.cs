@@ -594,10 +594,10 @@ namespace VideoConverter.Download
 
             UpdateSubtitles();
 
-            if (task.PageUrl.IsValid() && !string.IsNullOrEmpty(((TaskItem)task).GetMediaInfo().Requirement))
+            if (task.PageUrl.IsValid() && !string.IsNullOrEmpty(taskItem.GetMediaInfo().Requirement))
             {
                 Regex r = new Regex(@"\*\s(\d+)");
-                Match m = r.Match(((TaskItem)task).GetMediaInfo().Requirement);
+                Match m = r.Match(taskItem.GetMediaInfo().Requirement);
                 if (m.Success)
                 {
                     string resolution = m.Groups[1].Value;
@@ -608,7 +608,7 @@ namespace VideoConverter.Download
                 }
             }
 
-            lblSubtitle.Visible = ((TaskItem)task).GetMediaInfo().EnableHardSubs && !task.IsThumbnail && File.Exists(Path.ChangeExtension(((TaskItem)task).GetMediaInfo().FilePath, ".srt"));
+            lblSubtitle.Visible = taskItem.GetMediaInfo().EnableHardSubs && !task.IsThumbnail && File.Exists(Path.ChangeExtension(taskItem.GetMediaInfo().FilePath, ".srt"));
         }
 
         private void UpdateSiteIcon()
@@ -655,7 +655,7 @@ namespace VideoConverter.Download
         {
             workPages.ActivePage = normalPage;
 
-            switch (((TaskItem)task).State)
+            switch (taskItem.State)
             {
                 case TaskItemState.Running:
 
@@ -703,7 +703,7 @@ namespace VideoConverter.Download
         {
             string to = task.SrcTarget.Format.GetExtension().ToUpper().Replace(".", "");
 
-            lblFormat2.Text = string.Format("{0} --> {1}", ((TaskItem)task).GetMediaInfo().OutputExtension, to);
+            lblFormat2.Text = string.Format("{0} --> {1}", taskItem.GetMediaInfo().OutputExtension, to);
             btnEditTitle.Visible = false;
         }
 
@@ -775,7 +775,7 @@ namespace VideoConverter.Download
 
         private void UpdateMediaInfo()
         {
-            MediaInfo info = ((TaskItem)task).GetMediaInfo();
+            MediaInfo info = taskItem.GetMediaInfo();
 
             lblFormat.Text = info.OutputExtension;
             lblResolution.Text = $"{info.Height}{Global.sMpeg4DimSuffix}";
@@ -802,7 +802,7 @@ namespace VideoConverter.Download
 
         private void UpdateSubtitles()
         {
-            lblSubtitle.Visible = File.Exists(((TaskItem)task).GetMediaInfo().SubtitlesPath);
+            lblSubtitle.Visible = File.Exists(taskItem.GetMediaInfo().SubtitlesPath);
         }
 
         private void ResetSiteIcon()
@@ -854,7 +854,7 @@ namespace VideoConverter.Download
             ProcessTask(OperationType.Delete);
         }
 
-        MediaInfo IMediaInfoOwner.MediaInfo => ((TaskItem)task).GetMediaInfo();
+        MediaInfo IMediaInfoOwner.MediaInfo => taskItem.GetMediaInfo();
 
         /// <summary>
         /// 设置当前项要操作的字幕的路径
@@ -863,7 +863,7 @@ namespace VideoConverter.Download
         [Browsable(false)]
         public override void SetSubtitlePath(string value)
         {
-            ((TaskItem)task).GetMediaInfo().SubtitlesPath = value;
+            taskItem.GetMediaInfo().SubtitlesPath = value;
             UpdateSubtitles();
         }
 
@@ -1218,7 +1218,7 @@ namespace VideoConverter.Download
 
         public bool CheckSourceFile()
         {
-            if (((TaskItem)task).GetMediaInfo() != null && !File.Exists(((TaskItem)task).GetMediaInfo().FilePath))
+            if (taskItem.GetMediaInfo() != null && !File.Exists(taskItem.GetMediaInfo().FilePath))
             {
                 MsgBox.Show(ML.GetText("INF_FileNotExists", "Source file does not exist!"));
                 return false;
